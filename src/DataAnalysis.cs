@@ -889,10 +889,9 @@ namespace GalraTor
           string tempDateFileStartDay = fileStartDateLine.Substring(fileStartDateLine.Length - 7, 2);
           string tempDateFileStartMonth = fileStartDateLine.Substring(fileStartDateLine.Length - 10, 2);
           // The date is rebuilt as day/month/year from fixed offsets counted back from the end of
-          // the line. DateTime.Parse then reads it with the current culture, so the order of day
-          // and month depends on the machine's regional settings.
+          // the line, and read in that order whatever the machine's regional settings.
           string fileStartDateString = tempDateFileStartDay + "/" + tempDateFileStartMonth + "/" + tempDateFileStart;
-          startTime = DateTime.Parse(fileStartDateString + " " + fileStartTimeString);
+          startTime = DateTime.ParseExact(fileStartDateString + " " + fileStartTimeString, "dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
           //5
           string epochPeriodLine = sr.ReadLine().Trim();
           string epochPeriodString = epochPeriodLine.Substring(24);
@@ -908,7 +907,7 @@ namespace GalraTor
           string tempDateDownloadDay = downloadDateLine.Substring(downloadDateLine.Length - 7, 2);
           string tempDateDownloadMonth = downloadDateLine.Substring(downloadDateLine.Length - 10, 2);
           string downloadDateString = tempDateDownloadDay + "/" + tempDateDownloadMonth + "/" + tempDateDownload;
-          downloadTime = DateTime.Parse(downloadDateString + " " + downloadTimeString);
+          downloadTime = DateTime.ParseExact(downloadDateString + " " + downloadTimeString, "dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
           //8
           string downloadCurrentMemoryLine = sr.ReadLine().Trim();
           //9
@@ -1052,9 +1051,7 @@ namespace GalraTor
 
           sw.WriteLine("Day of the week, Year, Month, Day, Hour, Minute, Second, Activity value");
 
-          // portion is Length/100, so progress advances roughly once per percent. When there are
-          // fewer than 100 points portion is 0, i only equals 0 once, and the bar barely moves.
-          int portion = machineData.Length / 100;
+          // progress advances once per percent of the points written, up to 100.
           int progress = 0;
           for (int i = 0; i < machineData.Length; i++)
             {
@@ -1067,7 +1064,7 @@ namespace GalraTor
               tempString += machineData[i].getDate().Second + " , ";
               tempString += machineData[i].getValue();
               sw.WriteLine(tempString);
-              if (i == (progress + 1) * portion)
+              while ((i + 1) * 100 >= (progress + 1) * machineData.Length)
                 {
                   progress++;
                   backgroundWorkerFileExportCSV.ReportProgress(progress);
@@ -1155,9 +1152,8 @@ namespace GalraTor
     {
       DataPoint[] dataout = new DataPoint[startData.Length];
       // The inactivity limit is converted from minutes to epochs. For example, 10 minutes with a
-      // 15-second epoch gives 10 * 4 = 40 epochs. An epoch longer than 60 s truncates the
-      // per-minute factor to 0.
-      int maxZero = (int)(numericUpDown1.Value * (int)(60.0 / epochPeriod.TimeOfDay.TotalSeconds));
+      // 15-second epoch gives 10 * 60 / 15 = 40 epochs, and with a 120-second epoch 5.
+      int maxZero = (int)(numericUpDown1.Value * 60 / (decimal)epochPeriod.TimeOfDay.TotalSeconds);
       Int64 zeroCount = 0;
       bool passdata = true;
       int newDataPoints = 0;
@@ -1337,10 +1333,8 @@ namespace GalraTor
               // if so, this is a new day, hence we can store the time of the day as being the length of time multiplied by most recent data point, this gives the day times for all days up to the second last day.
               dayStarts[dayCount] = data[i].getDate();
               dayPeriods[dayCount - 1] = data[i - 1].getDate() - dayStarts[dayCount - 1];
-              // This count excludes the boundary point, so it is one less than the points in the
-              // day. This list uses the span between the first and last timestamps for validity,
-              // not this count.
-              dayAmounts[dayCount - 1] = (i - 1) - lastPoint;
+              // This count includes every point of the day; validity is the count times the epoch.
+              dayAmounts[dayCount - 1] = i - lastPoint;
               lastPoint = i;
               currentDayOfWeek = data[i].getDate().DayOfWeek;
               // increment the day counter.
@@ -1350,13 +1344,13 @@ namespace GalraTor
         }
       // deal with the last day
       dayPeriods[dayCount - 1] = data[data.Length - 1].getDate() - dayStarts[dayCount - 1];
-      dayAmounts[dayCount - 1] = (data.Length - 1) - lastPoint;
+      dayAmounts[dayCount - 1] = data.Length - lastPoint;
 
       // Output the table
       // Calculate the times for the days
       checkedListBox1.Items.Clear();
-      // Minimum hours from numericUpDown2. A day is pre-ticked when its first-to-last span reaches
-      // it, so with 0 every day is ticked.
+      // Minimum hours from numericUpDown2. A day is pre-ticked when its readings times the epoch
+      // reach it, so with 0 every day is ticked.
       TimeSpan validPeriod = new TimeSpan((int)numericUpDown2.Value, 0, 0);
       for (int i = 0; i < dayCount; i++)
         {
@@ -1367,7 +1361,7 @@ namespace GalraTor
           DateTime tempD = dayStarts[i] + dayPeriods[i];
           tempString += tempD.TimeOfDay.ToString();
 
-          TimeSpan activePeriod = new TimeSpan(dayPeriods[i].Ticks);
+          TimeSpan activePeriod = new TimeSpan(epochPeriod.TimeOfDay.Ticks * dayAmounts[i]);
 
           bool tick = false;
           if (activePeriod >= validPeriod)
@@ -1410,7 +1404,7 @@ namespace GalraTor
       int lastPoint = 0;
 
       // Cycle through every datapoint:
-      for (int i = 1; i < startData.Length; i++)
+      for (int i = 0; i < startData.Length; i++)
         {
           // check if the data is at a new day
           if (startData[i].getDate().DayOfWeek != currentDayOfWeek)
@@ -1419,7 +1413,7 @@ namespace GalraTor
               // if so, this is a new day, hence we can store the time of the day as being the length of time multiplied by most recent data point, this gives the day times for all days up to the second last day.
               dayStarts[dayCount] = startData[i].getDate();
               dayPeriods[dayCount - 1] = startData[i - 1].getDate() - dayStarts[dayCount - 1];
-              // Unlike identifyDayStartEnd, these counts include every point of the day. Validity
+              // As in identifyDayStartEnd, these counts include every point of the day. Validity
               // here is the count times the epoch. For example, 600 points of 60 s equals 10
               // hours.
               dayAmounts[dayCount - 1] = i - lastPoint;
@@ -1429,8 +1423,6 @@ namespace GalraTor
               dayCount++;
             }
 
-          // The loop starts at 1, so the first point is never classified or summed, while
-          // dayAmounts still counts it.
           int tempint = startData[i].getValue();
           // The bands are sedentary <= cutBelow < light <= cutInbetw < moderate <= cutAbove <
           // vigorous. The ValueChanged handlers keep each cut above the previous one.
@@ -1522,11 +1514,11 @@ namespace GalraTor
           string[,] strArray = new string[startData.Length, 1];
           int[,] intArray = new int[startData.Length, 7];
           int intVersion = 0;
-          int.TryParse(objApp.Version, out intVersion);
+          int.TryParse(objApp.Version.Split('.')[0], out intVersion);
           int displayLength = 0;
           // Excel version 11 and below caps a sheet at 65,536 rows. Row 1 is the header, so the
-          // data is trimmed to fit. A version string that fails to parse leaves 0, which also
-          // counts as old.
+          // data is trimmed to fit. The major version is read from a string such as "16.0"; one
+          // that fails to parse leaves 0, which also counts as old.
           if (intVersion <= 11 && startData.Length > 65536)
             {
               displayLength = 65534;
@@ -1552,9 +1544,8 @@ namespace GalraTor
           objSheet[0].get_Range("A2", "A" + (displayLength + 1)).Value2 = strArray;
           objSheet[0].get_Range("B2", "H" + (displayLength + 1)).Value2 = intArray;
 
-          // counterStart walks startData across all the day sheets. This relies on the per-day
-          // dayAmounts adding up to the points in order; trimming an old-version day would
-          // misalign the following days.
+          // counterStart walks startData across all the day sheets, moving on by each day's
+          // dayAmounts, also when an old-version day is trimmed.
           int counterStart = 0;
           for (int i = 1; i <= dayCount; i++)
             {
@@ -1563,9 +1554,9 @@ namespace GalraTor
                             objBook.Worksheets.Add(System.Reflection.Missing.Value, objSheet[i - 1],
                                           System.Reflection.Missing.Value, System.Reflection.Missing.Value);
               currentSheetCount++;
-              // Sheet names come from the long date. Excel limits a sheet name's length and
-              // characters, and a rejected name lands in the catch below.
-              objSheet[i].Name = "" + dayStarts[i - 1].DayOfWeek + " " + dayStarts[i - 1].ToLongDateString() + " DATA";
+              // Excel limits a sheet name to 31 characters without : \ / ? * [ ], so the date is
+              // written the same way on every culture.
+              objSheet[i].Name = "" + dayStarts[i - 1].DayOfWeek + " " + dayStarts[i - 1].ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) + " DATA";
               // put in the header
               objSheet[i].Cells[1, 1] = "Time";
               objSheet[i].Cells[1, 2] = "Value";
@@ -1581,7 +1572,7 @@ namespace GalraTor
 
               // Limit the rows for older Excel versions
               intVersion = 0;
-              int.TryParse(objApp.Version, out intVersion);
+              int.TryParse(objApp.Version.Split('.')[0], out intVersion);
               if (intVersion <= 11 && dayAmounts[i - 1] > 65536)
                 {
                   displayLength = 65534;
@@ -1599,6 +1590,7 @@ namespace GalraTor
                   dataArray[j, 0] = startData[counterStart].getValue();
                   counterStart++;
                 }
+              counterStart += dayAmounts[i - 1] - displayLength;
               objSheet[i].get_Range("A2", "A" + (displayLength + 1)).Value2 = infoArray;
               objSheet[i].get_Range("B2", "B" + (displayLength + 1)).Value2 = dataArray;
             }
