@@ -16,6 +16,7 @@ namespace GalraTor.Tests
   {
     public DataAnalysis form = new DataAnalysis();
     public List<string> messages = new List<string>();
+    private List<Form> closing = new List<Form>();
     private System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
     private CultureInfo culture = CultureInfo.CurrentCulture;
 
@@ -46,13 +47,12 @@ namespace GalraTor.Tests
     {
       foreach (Form open in new List<Form>(openForms()))
         {
-          if (open.GetType().Name == "MessageBoxForm")
+          if (open.GetType().Name == "MessageBoxForm" && !closing.Contains(open))
             {
-              lock (messages)
-                {
-                  messages.Add((string)open.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(open));
-                }
-              open.Close();
+              closing.Add(open);
+              messages.Add((string)open.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(open));
+              // A box shown from a worker thread is closed on its own thread.
+              open.BeginInvoke(new MethodInvoker(open.Close));
             }
         }
     }
