@@ -29,7 +29,7 @@ namespace GalraTor.Tests
           window.get<ToolStripMenuItem>("aboutMenu").PerformClick();
           Form about = window.openForms().OfType<AboutBox>().Single();
           Assert.True(about.Visible);
-          Assert.Contains(about.Controls.Cast<Control>(), control => control.Text == "GalraTor");
+          Assert.Equal(new[] { "GalraTor", "Version 1.0.0" }, new[] { "labelProductName", "labelVersion" }.Select(label => about.Controls[label].Text));
           about.AcceptButton.PerformClick();
           Assert.False(about.Visible);
 
