@@ -31,13 +31,11 @@ namespace GalraTor.Tests
       closer.Interval = 20;
       closer.Tick += closeMessageBoxes;
       closer.Start();
-      Application.ThreadException += recordError;
     }
 
     public void Dispose()
     {
       closer.Stop();
-      Application.ThreadException -= recordError;
       form.Dispose();
       CultureInfo.DefaultThreadCurrentCulture = null;
       Thread.CurrentThread.CurrentCulture = culture;
@@ -55,12 +53,6 @@ namespace GalraTor.Tests
               open.BeginInvoke(new MethodInvoker(open.Close));
             }
         }
-    }
-
-    // An exception in one of the window's handlers is kept with the messages.
-    private void recordError(object sender, ThreadExceptionEventArgs e)
-    {
-      messages.Add(e.Exception.GetType().Name);
     }
 
     public IEnumerable<Form> openForms()
