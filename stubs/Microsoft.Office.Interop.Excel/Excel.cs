@@ -30,17 +30,14 @@ namespace Microsoft.Office.Interop.Excel
 
     public bool Visible
     {
-      get { return visible; }
       set
       {
-        visible = value;
-        if (visible)
+        if (value)
           {
             workbooks.print();
           }
       }
     }
-    private bool visible;
   }
 
   public class Workbooks
