@@ -859,9 +859,10 @@ namespace GalraTor
 
     private void backgroundWorkerFileLoad_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
     {
+      FileStream loadStream = null;
       try
         {
-          FileStream loadStream = new FileStream(loadFileName, FileMode.Open, FileAccess.Read);
+          loadStream = new FileStream(loadFileName, FileMode.Open, FileAccess.Read);
           StreamReader sr = new StreamReader(loadStream);
           // Read in the 10 line header
           //1
@@ -981,6 +982,13 @@ namespace GalraTor
           MessageBox.Show("The file is not in the correct format", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
           e.Result = "1";
         }
+      finally
+        {
+          if (loadStream != null)
+            {
+              loadStream.Close();
+            }
+        }
     }
 
     private void backgroundWorkerFileLoad_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
@@ -991,13 +999,16 @@ namespace GalraTor
     private void backgroundWorkerFileLoad_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
     {
       // The "1" string is the failure marker set in DoWork. On success machineData is fully built,
-      // so its last element gives the end time shown in the header box.
+      // so its last element, when there is one, gives the end time shown in the header box.
       if (e.Result.ToString() != "1")
         {
           MessageBox.Show("File load completed. \n" + machineData.Length + " datapoints loaded", "Operation Complete", MessageBoxButtons.OK, MessageBoxIcon.Information);
           headerInfoBox.Text = "Start Time: " + startTime.DayOfWeek + " " + startTime.ToString() + " \n";
           headerInfoBox.Text = headerInfoBox.Text + "Epoch Period: " + epochPeriod.ToLongTimeString() + " \n";
-          headerInfoBox.Text = headerInfoBox.Text + "End Time: " + machineData[machineData.Length - 1].getDate().DayOfWeek + " " + machineData[machineData.Length - 1].getDate().ToString() + " \n";
+          if (machineData.Length > 0)
+            {
+              headerInfoBox.Text = headerInfoBox.Text + "End Time: " + machineData[machineData.Length - 1].getDate().DayOfWeek + " " + machineData[machineData.Length - 1].getDate().ToString() + " \n";
+            }
           headerInfoBox.Text = headerInfoBox.Text + "Downloaded: " + downloadTime.ToString() + " \n";
           headerInfoBox.Text = headerInfoBox.Text + "Datapoints: " + machineData.Length + " \n";
           headerInfoBox.Text = headerInfoBox.Text + "Serial Number: " + serialNumber + " \n";
@@ -1009,7 +1020,7 @@ namespace GalraTor
       button2.Enabled = true;
       exportToolStripMenuItem.Enabled = true;
       loadToolStripMenuItem.Enabled = true;
-      optionsPanel.Enabled = true;
+      optionsPanel.Enabled = machineData != null;
       loadProgressBar.Value = 0;
 
       // machineData can still hold data from an earlier successful load when this one failed, so
@@ -1133,7 +1144,7 @@ namespace GalraTor
     {
       // There is a problem with clearing between times where the date has changed in the zero'th value.
       //        For now we'll strip out the 0th value if it is at the start date.
-      if (machineData[0].getDate() == startTime)
+      if (machineData.Length > 0 && machineData[0].getDate() == startTime)
         {
           machineData[0] = new DataPoint(startTime, 0);
         }
@@ -1189,6 +1200,11 @@ namespace GalraTor
             }
 
         }// end of for loop
+      // A run over the limit at the end of the data has no later reading to rewind it, so rewind it here.
+      if (zeroCount > maxZero && !passdata)
+        {
+          newDataPoints -= (int)zeroCount;
+        }
 
       DataPoint[] dataout2 = new DataPoint[newDataPoints];
       for (int i = 0; i < newDataPoints; i++)
@@ -1311,6 +1327,11 @@ namespace GalraTor
     private void identifyDayStartEnd(DataPoint[] data)
     {
       // Finds the start and end of each day in a dataset that could cross midnights, and lists the days
+      if (data.Length < 1)
+        {
+          checkedListBox1.Items.Clear();
+          return;
+        }
 
       // the arrays are sized by the total number of days
       TimeSpan[] dayPeriods = new TimeSpan[getNumberOfDays(data) + 1];
@@ -1318,7 +1339,7 @@ namespace GalraTor
       int[] dayAmounts = new int[getNumberOfDays(data) + 1];
 
       // Set the working day to be the first day, and store the start of the day
-      DayOfWeek currentDayOfWeek = data[0].getDate().DayOfWeek;
+      DateTime currentDay = data[0].getDate().Date;
       dayStarts[0] = data[0].getDate();
       int dayCount = 1;
       int lastPoint = 0;
@@ -1327,7 +1348,7 @@ namespace GalraTor
       for (int i = 1; i < data.Length; i++)
         {
           // check if the data is at a new day
-          if (data[i].getDate().DayOfWeek != currentDayOfWeek)
+          if (data[i].getDate().Date != currentDay)
             {
 
               // if so, this is a new day, hence we can store the time of the day as being the length of time multiplied by most recent data point, this gives the day times for all days up to the second last day.
@@ -1336,7 +1357,7 @@ namespace GalraTor
               // This count includes every point of the day; validity is the count times the epoch.
               dayAmounts[dayCount - 1] = i - lastPoint;
               lastPoint = i;
-              currentDayOfWeek = data[i].getDate().DayOfWeek;
+              currentDay = data[i].getDate().Date;
               // increment the day counter.
               dayCount++;
             }
@@ -1380,7 +1401,7 @@ namespace GalraTor
           return;
         }
       // 
-      // Scan the data for the start of each day (the day of the week changes at midnight),
+      // Scan the data for the start of each day (the date changes at midnight),
       // track the length of each day and the number of values in it,
       // and count the values in each activity range per day.
       //        
@@ -1388,7 +1409,7 @@ namespace GalraTor
       DateTime[] dayStarts = new DateTime[getNumberOfDays(startData) + 1];
       int[] dayAmounts = new int[getNumberOfDays(startData) + 1];
 
-      DayOfWeek currentDayOfWeek = startData[0].getDate().DayOfWeek;
+      DateTime currentDay = startData[0].getDate().Date;
       dayStarts[0] = startData[0].getDate();
       bool[] isValidDay = new bool[getNumberOfDays(startData) + 1];
       int[] countBelow = new int[getNumberOfDays(startData) + 1];
@@ -1407,7 +1428,7 @@ namespace GalraTor
       for (int i = 0; i < startData.Length; i++)
         {
           // check if the data is at a new day
-          if (startData[i].getDate().DayOfWeek != currentDayOfWeek)
+          if (startData[i].getDate().Date != currentDay)
             {
 
               // if so, this is a new day, hence we can store the time of the day as being the length of time multiplied by most recent data point, this gives the day times for all days up to the second last day.
@@ -1418,7 +1439,7 @@ namespace GalraTor
               // hours.
               dayAmounts[dayCount - 1] = i - lastPoint;
               lastPoint = i;
-              currentDayOfWeek = startData[i].getDate().DayOfWeek;
+              currentDay = startData[i].getDate().Date;
               // increment the day counter.
               dayCount++;
             }
@@ -1731,7 +1752,7 @@ namespace GalraTor
       // This mirrors the day split used above, but each day gets a full-length buffer that is
       // trimmed afterwards.
       DataPoint[][] dataArraySort = new DataPoint[getNumberOfDays(inputData) + 1][];
-      DayOfWeek currentDayOfWeek = inputData[0].getDate().DayOfWeek;
+      DateTime currentDay = inputData[0].getDate().Date;
       int[] dayAmounts = new int[getNumberOfDays(inputData) + 1];
       int dayCount = 0;
       int primeCount = 0;
@@ -1743,14 +1764,14 @@ namespace GalraTor
       for (int i = 0; i < inputData.Length; i++)
         {
           // check if the data is at a new day
-          if (inputData[i].getDate().DayOfWeek != currentDayOfWeek)
+          if (inputData[i].getDate().Date != currentDay)
             {
 
               // if so, this is a new day, hence we can store the time of the day as being the length of time multiplied by most recent data point, this gives the day times for all days up to the second last day.
               dayCount++;
               dataArraySort[dayCount] = new DataPoint[inputData.Length];
               dayAmounts[dayCount - 1] = i - dayLength;
-              currentDayOfWeek = inputData[i].getDate().DayOfWeek;
+              currentDay = inputData[i].getDate().Date;
               dayLength = i;
               // increment the day counter.
               primeCount = 0;
@@ -1779,7 +1800,7 @@ namespace GalraTor
 
     private void headerInfoBox_DragEnter(object sender, DragEventArgs e)
     {
-      if (e.Data.GetDataPresent(DataFormats.FileDrop, false)) e.Effect = DragDropEffects.All;
+      if (e.Data.GetDataPresent(DataFormats.FileDrop, false) && !backgroundWorkerFileLoad.IsBusy) e.Effect = DragDropEffects.All;
 
     }
 

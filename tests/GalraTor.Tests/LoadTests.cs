@@ -46,6 +46,20 @@ namespace GalraTor.Tests
 
           Assert.Equal(new[] { "The file is not in the correct format", "File does not exist" }, window.messages);
           Assert.Equal("", window.get<Label>("headerInfoBox").Text);
+          Assert.False(window.get<Panel>("optionsPanel").Enabled);
+        }
+    }
+
+    [Fact]
+    public void aFileWithNoReadingsLoadsWithAnEmptyDayList()
+    {
+      using (Window window = new Window(""))
+        {
+          window.drop(Window.writeDat(start, 60, new int[0]));
+
+          Assert.Equal(new[] { "File load completed. \n0 datapoints loaded" }, window.messages);
+          Assert.Contains("Datapoints: 0 \n", window.get<Label>("headerInfoBox").Text);
+          Assert.Empty(window.dayList());
         }
     }
   }

@@ -42,6 +42,24 @@ namespace GalraTor.Tests
         }
     }
 
+    [Fact]
+    public void processDataThatRemovesEveryPointEmptiesTheDayList()
+    {
+      using (Window window = new Window(""))
+        {
+          window.drop(Window.writeDat(new DateTime(2008, 4, 17, 22, 0, 0), 60, Window.repeat(7, 180)));
+          foreach (string day in new[] { "daySun", "dayMon", "dayTues", "dayWed", "dayThur", "dayFri", "daySat" })
+            {
+              window.get<CheckBox>(day).Checked = false;
+            }
+          window.process();
+          window.process();
+
+          Assert.Equal(new[] { "Processing complete. \n180 data points have been removed", "Processing complete. \n0 data points have been removed" }, window.messages.Skip(1));
+          Assert.Empty(window.dayList());
+        }
+    }
+
     [Theory]
     [InlineData(15, 40)]
     [InlineData(120, 5)]
