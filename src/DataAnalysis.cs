@@ -1200,7 +1200,8 @@ namespace GalraTor
             }
 
         }// end of for loop
-      // A run over the limit at the end of the data has no later reading to rewind it, so rewind it here.
+      // A run over the limit at the end of the data has no later reading to rewind it, so it is
+      // rewound here.
       if (zeroCount > maxZero && !passdata)
         {
           newDataPoints -= (int)zeroCount;
