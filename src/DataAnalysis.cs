@@ -615,7 +615,7 @@ namespace GalraTor
       this.checkedListBox1.Size = new System.Drawing.Size(328, 124);
       this.checkedListBox1.TabIndex = 5;
       this.toolTip1.SetToolTip(this.checkedListBox1, "Ticked items are valid days");
-      this.checkedListBox1.SelectedIndexChanged += new System.EventHandler(this.checkedListBox1_Validated);
+      this.checkedListBox1.SelectedIndexChanged += new System.EventHandler(this.checkedListBox1_SelectedIndexChanged);
       // 
       // daySelect
       // 
@@ -1738,7 +1738,7 @@ namespace GalraTor
       exportExcel(machineData);
     }
 
-    private void checkedListBox1_Validated(object sender, System.EventArgs e)
+    private void checkedListBox1_SelectedIndexChanged(object sender, System.EventArgs e)
     {
       identifyDayStartEnd(machineData);
     }
