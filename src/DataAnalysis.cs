@@ -1278,19 +1278,19 @@ namespace GalraTor
     private DataPoint[] clearSelectedDays(DataPoint[] startData)
     {
       DataPoint[] newData = new DataPoint[startData.Length];
-      bool[] clearDays = new bool[7];
-      clearDays[(int)DayOfWeek.Sunday] = daySun.Checked;
-      clearDays[(int)DayOfWeek.Monday] = dayMon.Checked;
-      clearDays[(int)DayOfWeek.Tuesday] = dayTues.Checked;
-      clearDays[(int)DayOfWeek.Wednesday] = dayWed.Checked;
-      clearDays[(int)DayOfWeek.Thursday] = dayThur.Checked;
-      clearDays[(int)DayOfWeek.Friday] = dayFri.Checked;
-      clearDays[(int)DayOfWeek.Saturday] = daySat.Checked;
+      bool[] keepDays = new bool[7];
+      keepDays[(int)DayOfWeek.Sunday] = daySun.Checked;
+      keepDays[(int)DayOfWeek.Monday] = dayMon.Checked;
+      keepDays[(int)DayOfWeek.Tuesday] = dayTues.Checked;
+      keepDays[(int)DayOfWeek.Wednesday] = dayWed.Checked;
+      keepDays[(int)DayOfWeek.Thursday] = dayThur.Checked;
+      keepDays[(int)DayOfWeek.Friday] = dayFri.Checked;
+      keepDays[(int)DayOfWeek.Saturday] = daySat.Checked;
 
       int count = 0;
       for (int i = 0; i < startData.Length; i++)
         {
-          if (clearDays[(int)startData[i].getDate().DayOfWeek])
+          if (keepDays[(int)startData[i].getDate().DayOfWeek])
             {
               newData[count] = startData[i];
               count++;
