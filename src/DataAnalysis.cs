@@ -1756,8 +1756,8 @@ namespace GalraTor
       DateTime currentDay = inputData[0].getDate().Date;
       int[] dayAmounts = new int[getNumberOfDays(inputData) + 1];
       int dayCount = 0;
-      int primeCount = 0;
-      int dayLength = 0;
+      int dayPointCount = 0;
+      int lastPoint = 0;
       // Set the working day to be the first day, and store the start of the day
 
       dataArraySort[0] = new DataPoint[inputData.Length];
@@ -1771,18 +1771,18 @@ namespace GalraTor
               // if so, this is a new day, hence we can store the time of the day as being the length of time multiplied by most recent data point, this gives the day times for all days up to the second last day.
               dayCount++;
               dataArraySort[dayCount] = new DataPoint[inputData.Length];
-              dayAmounts[dayCount - 1] = i - dayLength;
+              dayAmounts[dayCount - 1] = i - lastPoint;
               currentDay = inputData[i].getDate().Date;
-              dayLength = i;
+              lastPoint = i;
               // increment the day counter.
-              primeCount = 0;
+              dayPointCount = 0;
             }
-          dataArraySort[dayCount][primeCount] = inputData[i];
-          primeCount++;
+          dataArraySort[dayCount][dayPointCount] = inputData[i];
+          dayPointCount++;
 
         }
       // deal with the last day
-      dayAmounts[dayCount] = inputData.Length - dayLength;
+      dayAmounts[dayCount] = inputData.Length - lastPoint;
 
       // cut the arrays down to size;
       DataPoint[][] dataArraySortSmall = new DataPoint[dayCount + 1][];
