@@ -1035,8 +1035,8 @@ namespace GalraTor
     #region export func
     private void button2_Click(object sender, System.EventArgs e)
     {
-      string saveFilter = serialNumber + "-" + startTime.Year + startTime.Month + startTime.Day + ".csv";
-      saveFileDialog1.FileName = saveFilter;
+      string defaultFileName = serialNumber + "-" + startTime.Year + startTime.Month + startTime.Day + ".csv";
+      saveFileDialog1.FileName = defaultFileName;
       saveFileDialog1.ShowDialog();
     }
 
