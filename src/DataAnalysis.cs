@@ -1808,8 +1808,8 @@ namespace GalraTor
     private void headerInfoBox_DragDrop(object sender, DragEventArgs e)
     {
       // Only the first dropped file is used. It goes through the same worker as the Open dialog.
-      string[] text = (string[])e.Data.GetData(DataFormats.FileDrop);
-      if (!File.Exists(text[0]))
+      string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
+      if (!File.Exists(files[0]))
         {
           MessageBox.Show("File does not exist", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
           button1.Enabled = true;
@@ -1824,7 +1824,7 @@ namespace GalraTor
           loadToolStripMenuItem.Enabled = false;
           exportToolStripMenuItem.Enabled = false;
           optionsPanel.Enabled = false;
-          loadFileName = text[0];
+          loadFileName = files[0];
           loadProgressBar.Value = 0;
           loadProgressBar.Maximum = 100;
           backgroundWorkerFileLoad.WorkerReportsProgress = true;
