@@ -1512,8 +1512,7 @@ namespace GalraTor
           objApp.UserControl = false;
           int currentSheetCount = 0;
           // Add a new workbook.
-          Microsoft.Office.Interop.Excel._Workbook objBook = (Microsoft.Office.Interop.Excel._Workbook)
-                        (objApp.Workbooks.Add(1));
+          Microsoft.Office.Interop.Excel._Workbook objBook = objApp.Workbooks.Add(1);
           currentSheetCount++;
           // Add a new worksheet to the new workbook.
           objSheet[0] = (Microsoft.Office.Interop.Excel._Worksheet)objBook.ActiveSheet;
